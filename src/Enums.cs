@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Xabe.FFmpeg;
 using System.Text.Json.Serialization;
 namespace AirShare
 { 

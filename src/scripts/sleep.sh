@@ -1,0 +1,3 @@
+#!/bin/bash
+# Suspends the computer
+systemctl suspend
