@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
@@ -109,7 +109,7 @@ namespace AirShare
                 settings.PublicServerInfo = string.Join(Environment.NewLine, urls);
                 if (settings.BroadcastPublicServer)
                 {
-                    (await Http.PostAsJsonAsync(BroadcastUrl, new { Name = Environment.MachineName, Urls = urls })).EnsureSuccessStatusCode();
+                    (await Http.PostAsync(BroadcastUrl, new StringContent(JsonSerializer.Serialize(new { Name = Environment.MachineName, Urls = urls }), Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
                 }
             }
             catch (Exception e)

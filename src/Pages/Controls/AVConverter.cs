@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using FFMpegCore;
 using FFMpegCore.Enums;
@@ -73,7 +74,7 @@ namespace AirShare.Pages.Controls
             }
             catch (Exception e)
             {
-                msg = e.Message;
+                msg = e.Message.Split('\n').Last();
             }
         }
     }
