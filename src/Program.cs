@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using AirShare;
 using AirShare.Pages;
@@ -9,7 +8,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -36,11 +34,8 @@ Core.ConfigureVisibility();
 ProgramMgr.AppDir = app.Environment.ContentRootPath;
 ProgramMgr.NgrokApi = app.Configuration["NgrokApi"];
 ProgramMgr.BroadcastUrl = app.Configuration["BroadcastUrl"];
-app.Lifetime.ApplicationStarted.Register(() =>
-{
-    ProgramMgr.AppPort = BindingAddress.Parse(app.Urls.First()).Port;
-    ProgramMgr.StartTimer();
-});
+ProgramMgr.AppUrls = app.Urls;
+ProgramMgr.StartTimer();
 app.Run();
 
 static string Query(HttpContext context) => Uri.UnescapeDataString(context.Request.QueryString.Value?.TrimStart('?') ?? "");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 
 namespace AirShare
 {
@@ -20,7 +22,7 @@ namespace AirShare
     public static class ProgramMgr
     {
         public static string AppDir { get; set; } = AppContext.BaseDirectory;
-        public static int AppPort { get; set; } = 5000;
+        public static ICollection<string> AppUrls { get; set; }
         public static string NgrokApi { get; set; }
         public static string BroadcastUrl { get; set; }
 
@@ -80,7 +82,7 @@ namespace AirShare
             lock (Http)
             {
                 ngrok?.Kill(true);
-                ngrok = Run(pio, "ngrok.sh", AppPort.ToString(), NgrokConfig);
+                ngrok = Run(pio, "ngrok.sh", BindingAddress.Parse(AppUrls.First()).Port.ToString(), NgrokConfig);
                 return ngrok != null;
             }
         }
