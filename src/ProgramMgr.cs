@@ -29,6 +29,7 @@ namespace AirShare
         private static string NgrokConfig => Path.Combine(Core.DataDir, "ngrok.yml");
         private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private static Process ngrok;
+        private static readonly object NgrokLock = new object();
         private static Timer timer;
 
         private static Process Run(ProgramIO pio, string script, params string[] args)
@@ -79,7 +80,7 @@ namespace AirShare
 
         public static bool StartNGROK(ProgramIO pio)
         {
-            lock (Http)
+            lock (NgrokLock)
             {
                 ngrok?.Kill(true);
                 ngrok = Run(pio, "ngrok.sh", BindingAddress.Parse(AppUrls.First()).Port.ToString(), NgrokConfig);
