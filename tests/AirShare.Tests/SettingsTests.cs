@@ -117,7 +117,7 @@ namespace AirShare.Tests
                 Press(cut, "Switch public server");
                 Press(cut, "Switch Broadcasting");
                 bool isOn = round == 0;
-                Assert.All(on, text => Assert.Equal(isOn, cut.Markup.Contains(text)));
+                cut.WaitForAssertion(() => Assert.All(on, text => Assert.Equal(isOn, cut.Markup.Contains(text))));
                 var saved = Core.LoadDataFile<SystemControlSettings>("settings.json");
                 Assert.All(new[] { saved.AutoUpdate, saved.LetMeSleep, saved.Hidden, saved.Monitor, saved.PublicServer, saved.BroadcastPublicServer }, b => Assert.Equal(isOn, b));
             }
