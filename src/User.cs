@@ -46,7 +46,7 @@ namespace AirShare
             }
             if (path.StartsWith('?'))
             {
-                path = path.TrimStart('?').Split('?', 2).Last();
+                path = FSService.ParentDir(path);
             }
             if (path == "/--")
             {
