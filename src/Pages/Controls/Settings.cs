@@ -204,7 +204,7 @@ namespace AirShare.Pages.Controls
             builder.AddAttribute(seq + 1, "class", "form-control");
             builder.AddAttribute(seq + 2, "type", "number");
             builder.AddAttribute(seq + 3, "value", BindConverter.FormatValue(value, CultureInfo.InvariantCulture));
-            builder.AddAttribute(seq + 4, "onchange", EventCallback.Factory.CreateBinder(this, setter, value, CultureInfo.InvariantCulture));
+            builder.AddAttribute(seq + 4, "onchange", EventCallback.Factory.CreateBinder(this, v => { setter(v); SaveSystemControlSettings(); }, value, CultureInfo.InvariantCulture));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
         }
