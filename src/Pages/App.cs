@@ -12,7 +12,7 @@ namespace AirShare.Pages
         {
             builder.AddMarkupContent(0, "<!DOCTYPE html>\n");
             builder.OpenElement(1, "html");
-            builder.AddMarkupContent(2, "<head><meta charset=\"utf-8\"><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\"><base href=\"/\"><title>AirShare</title><link rel=\"stylesheet\" href=\"airshare.css\"></head>\n");
+            builder.AddMarkupContent(2, "<head><meta charset=\"utf-8\"><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\"><base href=\"/\"><title>AirShare</title><link rel=\"stylesheet\" href=\"font-awesome/css/font-awesome.min.css\"><link rel=\"stylesheet\" href=\"boxicons/css/boxicons.min.css\"><link rel=\"stylesheet\" href=\"airshare.css\"></head>\n");
             builder.OpenElement(3, "body");
             builder.OpenComponent<Routes>(4);
             builder.AddComponentRenderMode(new InteractiveServerRenderMode(false));

@@ -11,7 +11,8 @@ function EraseCookie(name) {
 function OpenNew(url) {
     window.open(url, '_blank');
 }
-// Shows or hides the .dropdown-menu beside a clicked [data-toggle="dropdown"], and hides the others
+// Shows or hides the .dropdown-menu beside a clicked [data-toggle="dropdown"], and hides the others;
+// #fullScreenMode toggles the browser's full screen, #rightSideTrigger shows or hides the .right-side-content list
 function DrawUI() {
     if (window.uiDrawn) return;
     window.uiDrawn = true;
@@ -20,5 +21,13 @@ function DrawUI() {
         var menu = toggle && toggle.parentElement.querySelector('.dropdown-menu');
         document.querySelectorAll('.dropdown-menu.show').forEach(function (m) { if (m !== menu) m.classList.remove('show'); });
         if (menu) menu.classList.toggle('show');
+        if (e.target.closest('#fullScreenMode')) {
+            if (document.fullscreenElement) document.exitFullscreen();
+            else document.documentElement.requestFullscreen();
+        }
+        if (e.target.closest('#rightSideTrigger')) {
+            var list = document.querySelector('.right-side-content');
+            list.style.display = list.style.display === 'none' ? '' : 'none';
+        }
     });
 }
