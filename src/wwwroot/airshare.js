@@ -31,3 +31,46 @@ function DrawUI() {
         }
     });
 }
+// Puts a canvas of the shown #image-view into #photo-edit-area, with Rotate (90° clockwise), Mirror (left to right)
+// and Save, which downloads the edited picture as <name>-edited.png
+function InitPhotoEditor() {
+    var img = document.getElementById('image-view');
+    var area = document.getElementById('photo-edit-area');
+    var canvas = document.createElement('canvas');
+    canvas.width = img.naturalWidth;
+    canvas.height = img.naturalHeight;
+    canvas.style.width = '100%';
+    canvas.getContext('2d').drawImage(img, 0, 0);
+    // Draws the canvas anew at width x height, through the given transform
+    function redraw(width, height, a, b, c, d, e, f) {
+        var old = document.createElement('canvas');
+        old.width = canvas.width;
+        old.height = canvas.height;
+        old.getContext('2d').drawImage(canvas, 0, 0);
+        canvas.width = width;
+        canvas.height = height;
+        var ctx = canvas.getContext('2d');
+        ctx.setTransform(a, b, c, d, e, f);
+        ctx.drawImage(old, 0, 0);
+    }
+    function button(text, click) {
+        var btn = document.createElement('button');
+        btn.className = 'btn btn-primary';
+        btn.textContent = text;
+        btn.onclick = click;
+        area.appendChild(btn);
+    }
+    area.innerHTML = '';
+    button('Rotate', function () { redraw(canvas.height, canvas.width, 0, 1, -1, 0, canvas.height, 0); });
+    button('Mirror', function () { redraw(canvas.width, canvas.height, -1, 0, 0, 1, canvas.width, 0); });
+    button('Save', function () {
+        var name = decodeURIComponent(img.src.split('?').pop()).split('/').pop();
+        canvas.toBlob(function (blob) {
+            var link = document.createElement('a');
+            link.href = URL.createObjectURL(blob);
+            link.download = name.replace(/\.[^.]*$/, '') + '-edited.png';
+            link.click();
+        }, 'image/png');
+    });
+    area.appendChild(canvas);
+}
