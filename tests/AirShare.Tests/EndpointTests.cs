@@ -58,6 +58,24 @@ namespace AirShare.Tests
         }
 
         [Fact]
+        public async Task TheStylesheetsThatTheHostPageLinksAndTheirFontsAreServed()
+        {
+            string page = await Client.GetStringAsync("/explorer?%2F--");
+            var fonts = new System.Collections.Generic.List<string>();
+            foreach (string sheet in page.Split("<link rel=\"stylesheet\" href=\"").Skip(1).Select(s => s.Split('"')[0]))
+            {
+                string css = await Client.GetStringAsync(sheet);
+                foreach (string font in css.Split("url(").Skip(1).Select(u => u.Split(')')[0].Trim('\'', '"').Split('?', '#')[0]))
+                {
+                    Assert.Equal(HttpStatusCode.OK, (await Client.GetAsync(new Uri(new Uri(Client.BaseAddress, sheet), font))).StatusCode);
+                    fonts.Add(Path.GetFileName(font));
+                }
+            }
+            Assert.Contains("fontawesome-webfont.woff2", fonts);
+            Assert.Contains("boxicons.woff2", fonts);
+        }
+
+        [Fact]
         public async Task FilesNeedAUserWhoMayReadThem()
         {
             string mine = Make("mine/a.txt", "hello");

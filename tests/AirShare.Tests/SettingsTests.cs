@@ -104,9 +104,24 @@ namespace AirShare.Tests
         }
 
         [Fact]
-        public void EachSwitchShowsItsStateAndKeepsIt()
+        public void EachSwitchAndSleepRangeShowsItsStateAndKeepsIt()
         {
             var cut = Page();
+            string[] ranges = { "20", "21", "1", "5" };
+            try
+            {
+                for (int i = 0; i < 4; i++)
+                {
+                    cut.FindAll("input[type=number]")[i].Change(ranges[i]);
+                    Assert.Equal(ranges[i], cut.FindAll("input[type=number]")[i].GetAttribute("value"));
+                    var kept = Core.LoadDataFile<SystemControlSettings>("settings.json");
+                    Assert.Equal(ranges[i], new[] { kept.LetMeSleepStart1, kept.LetMeSleepEnd1, kept.LetMeSleepStart2, kept.LetMeSleepEnd2 }[i].ToString());
+                }
+            }
+            finally
+            {
+                Settings.SystemControlSettings.CreateNew();
+            }
             string[] on = { "Auto Update from Github is enabled", "Let me sleep is turned on", "Hidden from Normal Users", ">Monitoring<", "Public server is enabled and Broadcasted" };
             for (int round = 0; round < 2; round++)
             {
