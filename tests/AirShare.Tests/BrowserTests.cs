@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Microsoft.Playwright;
@@ -30,14 +29,6 @@ namespace AirShare.Tests
             return page;
         }
 
-        private static string Run(string file, string args)
-        {
-            var process = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardOutput = true });
-            string output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            return output;
-        }
-
         [Fact]
         public async Task TheHeaderIconsToggleFullScreenTheRightSideListAndTheUserMenu()
         {
@@ -58,7 +49,7 @@ namespace AirShare.Tests
         [Fact]
         public async Task ThePhotoEditorRotatesMirrorsAndSavesTheShownImage()
         {
-            Run("convert", "-size 3x2 xc:white -fill red -draw \"point 0,0\" " + Path.Combine(Dir, "photo.png"));
+            Run(Dir, "convert", "-size 3x2 xc:white -fill red -draw \"point 0,0\" " + Path.Combine(Dir, "photo.png"));
             using var playwright = await Playwright.CreateAsync();
             var page = await Explorer(playwright, Dir);
             await page.DblClickAsync("td:text-is('photo.png')");
@@ -77,7 +68,7 @@ namespace AirShare.Tests
             Assert.Equal("photo-edited.png", download.SuggestedFilename);
             string saved = Path.Combine(Dir, download.SuggestedFilename);
             await download.SaveAsAsync(saved);
-            string pixels = Run("convert", saved + " -depth 8 txt:-");
+            string pixels = Run(Dir, "convert", saved + " -depth 8 txt:-");
             Assert.StartsWith("# ImageMagick pixel enumeration: 2,3,", pixels);
             Assert.Contains("\n0,0: (255,0,0", pixels);
             Assert.Contains("\n1,0: (255,255,255", pixels);

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Bunit;
 using Bunit.TestDoubles;
@@ -38,6 +39,14 @@ namespace AirShare.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Assert.True(condition());
+        }
+
+        protected static string Run(string dir, string file, string args)
+        {
+            var process = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true });
+            string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            return output;
         }
 
         protected string Make(string relative, string content = "x")

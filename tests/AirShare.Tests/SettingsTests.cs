@@ -24,14 +24,6 @@ namespace AirShare.Tests
 
         private static void WaitFor(IRenderedComponent<SettingsPage> cut, string text, string area = "ProgOut") => cut.WaitForAssertion(() => Assert.Contains(text, cut.Find("textarea[name=" + area + "]").GetAttribute("value")), TimeSpan.FromSeconds(10));
 
-        private static string Run(string dir, string file, string args)
-        {
-            var process = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true });
-            string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            return output;
-        }
-
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -113,7 +105,7 @@ namespace AirShare.Tests
                 for (int i = 0; i < 4; i++)
                 {
                     cut.FindAll("input[type=number]")[i].Change(ranges[i]);
-                    Assert.Equal(ranges[i], cut.FindAll("input[type=number]")[i].GetAttribute("value"));
+                    cut.WaitForAssertion(() => Assert.Equal(ranges[i], cut.FindAll("input[type=number]")[i].GetAttribute("value")));
                     var kept = Core.LoadDataFile<SystemControlSettings>("settings.json");
                     Assert.Equal(ranges[i], new[] { kept.LetMeSleepStart1, kept.LetMeSleepEnd1, kept.LetMeSleepStart2, kept.LetMeSleepEnd2 }[i].ToString());
                 }
@@ -200,7 +192,7 @@ namespace AirShare.Tests
                 Press(cut, "Setup ngrok");
                 WaitFor(cut, "Wrote");
                 cut.Find("table input[type=text]").Change("token1");
-                Press(cut, "Auth");
+                cut.WaitForAssertion(() => Press(cut, "Auth"));
                 WaitFor(cut, "started tunnel");
                 Press(cut, "Switch public server");
                 Press(cut, "Switch Broadcasting");
@@ -209,7 +201,7 @@ namespace AirShare.Tests
                 Assert.Contains("\"Urls\":[\"http://localhost:5999\"]", receiver.StandardOutput.ReadLine());
 
                 cut.Find("table input[type=text]").Change("");
-                Press(cut, "Deauth");
+                cut.WaitForAssertion(() => Press(cut, "Deauth"));
                 WaitFor(cut, "an authtoken is required", "ProgErr");
                 Press(cut, "View");
                 WaitFor(cut, "Connection refused");
