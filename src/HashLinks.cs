@@ -74,12 +74,12 @@ namespace AirShare
             foreach (var dir in new[] { root }.Concat(root.EnumerateDirectories("*", SearchOption.AllDirectories)))
             {
                 string rel = Path.GetRelativePath(root.Parent.FullName, dir.FullName);
-                script.Append(IsBash ? "mkdir -p " + Quote(rel) + "\n" : "mkdir " + Quote(rel.Replace('/', '\\')) + "\r\n");
+                script.Append(IsBash ? "mkdir -p " + Quote(rel.Replace(Path.DirectorySeparatorChar, '/')) + "\n" : "mkdir " + Quote(rel.Replace('/', '\\')) + "\r\n");
                 foreach (var file in dir.EnumerateFiles())
                 {
                     string url = BaseUrl + "hlnk/" + Uri.EscapeDataString(file.Name) + "?" + HashLinks.AddFile(file.FullName, Times);
                     string target = Path.Combine(rel, file.Name);
-                    script.Append(IsBash ? "wget -O " + Quote(target) + " " + Quote(url) + "\n" : "curl -o " + Quote(target.Replace('/', '\\')) + " " + Quote(url) + "\r\n");
+                    script.Append(IsBash ? "wget -O " + Quote(target.Replace(Path.DirectorySeparatorChar, '/')) + " " + Quote(url) + "\n" : "curl -o " + Quote(target.Replace('/', '\\')) + " " + Quote(url) + "\r\n");
                 }
             }
             return script.ToString();

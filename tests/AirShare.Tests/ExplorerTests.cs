@@ -100,6 +100,17 @@ namespace AirShare.Tests
             props = cut.Find(".modal").TextContent;
             Assert.Contains("Folder Properties", props);
             Assert.Contains(Path.Combine(Dir, "sub"), props);
+
+            // The shown folder's own Properties, from the table header, act on it and not on the entry shown before
+            Click(cut, ".modal button", "Get Link WGET");
+            cut.Find(".modal button.close").Click();
+            Click(cut, "a.dropdown-item", "Properties");
+            Click(cut, ".modal button", "Get Link WGET");
+            string key = cut.Find(".modal input[placeholder='File URL']").GetAttribute("value").Split('?')[1];
+            Assert.Equal(Dir, ((HashedDirectory)HashLinks.Use(key)).Folder);
+            Click(cut, ".modal button", "Download only files in this Folder");
+            WaitUntil(() => JSInterop.Invocations["OpenNew"].Count == 1);
+            Assert.StartsWith("OpenFile/a.txt?", (string)JSInterop.VerifyInvoke("OpenNew").Arguments[0]);
         }
 
         [Theory]
@@ -116,6 +127,35 @@ namespace AirShare.Tests
             cut.WaitForAssertion(() => Assert.Contains(expected, Names(cut)));
             Assert.Equal("kept", File.ReadAllText(Path.Combine(Dir, "a.txt")));
             Assert.Equal(kind == "Folder", Directory.Exists(Path.Combine(Dir, name)));
+        }
+
+        [Fact]
+        public void AReadOnlyFriendCreatesNothingInsideOrOutsideTheirFolder()
+        {
+            var cut = Open(Dir, UserLevel.friend, false);
+            foreach (var (kind, name) in new[] { ("Folder", "made"), ("Folder", "../" + Path.GetFileName(Dir) + "-out"), ("File", Dir + "-out.txt") })
+            {
+                Click(cut, "a.dropdown-item", kind);
+                cut.Find(".modal input[type=text]").Change(name);
+                Click(cut, ".modal button", "Create");
+            }
+            Assert.False(Directory.Exists(Path.Combine(Dir, "made")));
+            Assert.False(Directory.Exists(Dir + "-out"));
+            Assert.False(File.Exists(Dir + "-out.txt"));
+        }
+
+        [Fact]
+        public void AnExplorerThatWasLeftNoLongerFollowsNavigation()
+        {
+            Make("sub/s.txt");
+            Open(Dir);
+            DisposeComponentsAsync().Wait();
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            Nav.NavigateTo("explorer?" + Uri.EscapeDataString(Path.Combine(Dir, "sub")));
+            Console.SetOut(console);
+            Assert.DoesNotContain("cd lcp", log.ToString());
         }
 
         [Theory]

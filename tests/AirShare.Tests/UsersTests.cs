@@ -54,6 +54,14 @@ namespace AirShare.Tests
             cut.Find("input[value='Sign in']").Click();
             Assert.Equal(usr.Token(0), JSInterop.VerifyInvoke("SetCookie").Arguments[1]);
             Assert.Equal("http://localhost/explorer?%2Ftmp", Nav.Uri);
+
+            // A link whose query names an outside address stays in the app
+            Nav.NavigateTo("/?https://example.com/");
+            cut = Render<Signin>();
+            cut.Find("input[name=name]").Change("alice");
+            cut.Find("input[name=pass]").Change("alicepass");
+            cut.Find("input[value='Sign in']").Click();
+            Assert.StartsWith("http://localhost/", Nav.Uri);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace AirShare.Pages.Controls
     [Route("/explorer")]
     public class
 
-Explorer : ComponentBase
+Explorer : ComponentBase, IDisposable
     {
         [Inject]
         UserData Userdata { get; set; }
@@ -219,6 +219,8 @@ Explorer : ComponentBase
                 builder.AddAttribute(102, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                 {
                     SelDirectoryInfo = FSService.GetDirectoryInfo(DE.Path);
+                    SelectedEntry = new FSEntry { Name = DE.Path, Atrb = FSFileAttrib.Directory };
+                    fileHashLink = null;
                     SelFileInfo = null;
                     IsSelectedFile = false;
                     ShowProp = true;
@@ -1170,6 +1172,7 @@ Explorer : ComponentBase
             LoadDir();
             base.OnInitialized();
         }
+        public void Dispose() => NavMan.LocationChanged -= LocationChanged;
         private void LocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
         {
             var uri = e.Location;
@@ -1588,7 +1591,8 @@ Explorer : ComponentBase
             {
                 return;
             }
-            var fr = FSService.NewFolder(System.IO.Path.Combine(DE?.Path, NewfolderTxt));
+            var path = System.IO.Path.Combine(DE?.Path, NewfolderTxt);
+            var fr = usr.Validate(path, FSPermission.Write) ? FSService.NewFolder(path) : new FileOperationResult { Code = FileOperationCode.UnauthorizedAccessException };
             if (fr.Success)
             {
                 LoadDir(true);
@@ -1602,7 +1606,8 @@ Explorer : ComponentBase
             {
                 return;
             }
-            var fr = FSService.NewFile(System.IO.Path.Combine(DE?.Path, NewfileTxt));
+            var path = System.IO.Path.Combine(DE?.Path, NewfileTxt);
+            var fr = usr.Validate(path, FSPermission.Write) ? FSService.NewFile(path) : new FileOperationResult { Code = FileOperationCode.UnauthorizedAccessException };
             if (fr.Success)
             {
                 LoadDir(true);

@@ -84,11 +84,11 @@ namespace AirShare.Pages.Controls
             GoOn();
         }
 
-        // Goes on to what follows the '?' (explorer?<path>, Settings), else to the home listing
+        // Goes on to what follows the '?' (explorer?<path>, Settings), kept inside the app, else to the home listing
         private void GoOn()
         {
             string next = new Uri(NavMan.Uri).Query.TrimStart('?');
-            NavMan.NavigateTo(next.Length > 0 ? next : "explorer?/--", true);
+            NavMan.NavigateTo(NavMan.BaseUri + (next.Length > 0 ? next : "explorer?/--"), true);
         }
     }
 }
