@@ -139,12 +139,17 @@ namespace AirShare
 
         public static DirectoryInfo GetDirectoryInfo(string path) => new DirectoryInfo(path);
 
-        public static FileOperationResult NewFolder(string path) => Create(path, () => Directory.CreateDirectory(path));
+        public static FileOperationResult NewFolder(string path, User user) => Create(path, user, () => Directory.CreateDirectory(path));
 
-        public static FileOperationResult NewFile(string path) => Create(path, () => File.Open(path, FileMode.CreateNew).Dispose());
+        public static FileOperationResult NewFile(string path, User user) => Create(path, user, () => File.Open(path, FileMode.CreateNew).Dispose());
 
-        private static FileOperationResult Create(string path, Action create)
+        // Makes what create makes at path, where the user may write
+        private static FileOperationResult Create(string path, User user, Action create)
         {
+            if (!user.Validate(path, FSPermission.Write))
+            {
+                return new FileOperationResult { Code = FileOperationCode.UnauthorizedAccessException };
+            }
             if (File.Exists(path) || Directory.Exists(path))
             {
                 return new FileOperationResult { Code = FileOperationCode.AllReadyExists };

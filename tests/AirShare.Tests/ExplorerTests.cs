@@ -223,7 +223,7 @@ namespace AirShare.Tests
             Assert.Equal("512 bytes", Core.GetSizeString(512));
             Assert.Equal("1.5 KB", Core.GetSizeString(1536));
             Assert.Equal("3.2 MB", Core.GetSizeString(3355443));
-            Assert.Equal(FileOperationCode.ArgumentException, FSService.NewFolder(Dir + "/a\0b").Code);
+            Assert.Equal(FileOperationCode.ArgumentException, FSService.NewFolder(Dir + "/a\0b", new User { Lvl = UserLevel.root }).Code);
         }
     }
 }

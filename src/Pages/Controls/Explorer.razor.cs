@@ -1591,8 +1591,7 @@ Explorer : ComponentBase, IDisposable
             {
                 return;
             }
-            var path = System.IO.Path.Combine(DE?.Path, NewfolderTxt);
-            var fr = usr.Validate(path, FSPermission.Write) ? FSService.NewFolder(path) : new FileOperationResult { Code = FileOperationCode.UnauthorizedAccessException };
+            var fr = FSService.NewFolder(System.IO.Path.Combine(DE?.Path, NewfolderTxt), usr);
             if (fr.Success)
             {
                 LoadDir(true);
@@ -1606,8 +1605,7 @@ Explorer : ComponentBase, IDisposable
             {
                 return;
             }
-            var path = System.IO.Path.Combine(DE?.Path, NewfileTxt);
-            var fr = usr.Validate(path, FSPermission.Write) ? FSService.NewFile(path) : new FileOperationResult { Code = FileOperationCode.UnauthorizedAccessException };
+            var fr = FSService.NewFile(System.IO.Path.Combine(DE?.Path, NewfileTxt), usr);
             if (fr.Success)
             {
                 LoadDir(true);
