@@ -117,7 +117,7 @@ Explorer : ComponentBase, IDisposable
                 builder.AddMarkupContent(51, "<i class=\"bx bx-user font-15\" aria-hidden=\"true\"></i> ");
                 builder.AddContent(52, usr?.Name);
                 builder.CloseElement();
-                if (usr != null && (int)usr.Lvl >= 3)
+                if (usr != null && usr.Lvl >= UserLevel.root)
                 {
                     builder.AddMarkupContent(53, "<a href=\"/settings\" class=\"dropdown-item\"><i class=\"bx bx-wrench font-15\" aria-hidden=\"true\"></i> Settings</a>");
                 }

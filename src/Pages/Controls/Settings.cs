@@ -274,7 +274,7 @@ namespace AirShare.Pages.Controls
                     if (usr != null)
                     {
                         this.usr = usr;
-                        if (((int)usr.Lvl) >= ((int)UserLevel.root))
+                        if (usr.Lvl >= UserLevel.root)
                         {
                             Userdata.Token = this.usr.Token(0);
                             Core.Log("Settings Success : Auth Token cookie");
