@@ -14,9 +14,7 @@ using System.Threading.Tasks;
 namespace AirShare.Pages.Controls
 {
     [Route("/explorer")]
-    public class
-
-Explorer : ComponentBase, IDisposable
+    public class Explorer : ComponentBase, IDisposable
     {
         [Inject]
         UserData Userdata { get; set; }
@@ -1152,7 +1150,7 @@ Explorer : ComponentBase, IDisposable
             {
                 try
                 {
-                    var uri = new Uri(NavMan.Uri).Query.ToString().TrimStart('?');
+                    var uri = new Uri(NavMan.Uri).Query.TrimStart('?');
                     Path = Uri.UnescapeDataString(uri.TrimStart('?')).Trim('"');
                 }
                 catch (Exception err)
@@ -1269,7 +1267,7 @@ Explorer : ComponentBase, IDisposable
             }
             try
             {
-                var uri = new Uri(NavMan.Uri).Query.ToString().TrimStart('?');
+                var uri = new Uri(NavMan.Uri).Query.TrimStart('?');
                 Path = Uri.UnescapeDataString(uri.TrimStart('?')).Trim('"');
             }
             catch (Exception)
@@ -1619,13 +1617,13 @@ Explorer : ComponentBase, IDisposable
             var PBC = "%2F";
             if (path != null)
             {
-                foreach (var i in path?.Split(System.IO.Path.DirectorySeparatorChar))
+                foreach (var i in path.Split(System.IO.Path.DirectorySeparatorChar))
                 {
                     if (!string.IsNullOrWhiteSpace(i))
                     {
                         PBC += i;
                         PBC += "%2F";
-                        BC.Add(PBC ?? "", i);
+                        BC.Add(PBC, i);
                     }
                 }
             }
