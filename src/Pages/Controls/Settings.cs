@@ -58,7 +58,7 @@ namespace AirShare.Pages.Controls
 
                 builder.OpenElement(30, "tr");
                 OpenCell(builder, 31, "5");
-                Button(builder, 33, "Update AirShare to the Lastest version", () => UpdateAir_Share());
+                Button(builder, 33, "Update AirShare to the Lastest version", () => UpdateAirShare());
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -339,7 +339,7 @@ namespace AirShare.Pages.Controls
             ProgErr = S + Environment.NewLine + ProgErr;
             await InvokeAsync(StateHasChanged);
         }
-        private void UpdateAir_Share()
+        private void UpdateAirShare()
         {
             ProgOut = "";
             ProgErr = "";
