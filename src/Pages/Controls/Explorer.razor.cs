@@ -216,11 +216,7 @@ namespace AirShare.Pages.Controls
                 builder.AddAttribute(101, "href", "javascript:void(0)");
                 builder.AddAttribute(102, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                 {
-                    SelDirectoryInfo = FSService.GetDirectoryInfo(DE.Path);
-                    SelectedEntry = new FSEntry { Name = DE.Path, Atrb = FSFileAttrib.Directory };
-                    fileHashLink = null;
-                    SelFileInfo = null;
-                    IsSelectedFile = false;
+                    SelectEntry(new FSEntry { Name = DE.Path, Atrb = FSFileAttrib.Directory }, false);
                     ShowProp = true;
                 }));
                 builder.AddMarkupContent(103, "<i class=\"mr-1 fa fa-wrench\"></i> Properties");
